@@ -502,8 +502,10 @@ public static class RunnerSaveGame
     {
         if(!EnableSave) return;
         SaveGameBehaviour.SaveLocal();
-        if(SaveGameBehaviour.Instance != null)
+        if(SaveGameBehaviour.Instance != null) {
             SaveGameBehaviour.Instance.GoogleCloudSave();
+            SaveGameBehaviour.Instance.iCloudSave();
+        }
     }
 
     public static void SetFloat(string key, float value)

@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System;
 using System.Text;
-using Velsatec.Timeless;
 
 /// <summary>
 /// Single persistent object that loads the local file, then the cloud copy, and merges both into
@@ -33,6 +32,12 @@ public class SaveGameBehaviour : BaseMonoBehaviour
         // disk.
         LoadLocal();
         GoogleCloudLoad();
+    }
+
+    protected override void Start()
+    {
+        base.Start();
+        JCloudDocument.RegisterExternalChangesCallback(iCloudDocumentExternalChangesCallbackFunction);
     }
 
     /// <summary>
@@ -249,18 +254,43 @@ public class SaveGameBehaviour : BaseMonoBehaviour
 
     public void GoogleCloudShowSelectSavedGame()
     {
+        GooglePlayGames.BasicApi.SavedGame.SavedGameClient.ShowSelectSavedGameUI(GoogleCloudSelectSave);
     }
 
     private void GoogleCloudSelectSave(GooglePlayGames.BasicApi.SavedGame.SelectUIStatus status, GooglePlayGames.BasicApi.SavedGame.ISavedGameMetadata savedGame)
     {
+        if (status != GooglePlayGames.BasicApi.SavedGame.SelectUIStatus.SavedGameSelected)
+        {
+            return;
+        }
+        GooglePlayGames.BasicApi.SavedGame.SavedGameClient.ReadBinaryData(savedGame, (readStatus, data) => {
+            if (readStatus == GooglePlayGames.BasicApi.SavedGame.SavedGameRequestStatus.Success)
+            {
+                RunnerSaveGame.Store.Merge(new SaveGameStore(System.Text.Encoding.UTF8.GetString(data)));
+            }
+        });
     }
+
+    GooglePlayGames.BasicApi.SavedGame.ISavedGameMetadata googleSavedGame;
 
     public void GoogleCloudLoad()
     {   
+        Updating = true;
+        GooglePlayGames.BasicApi.SavedGame.SavedGameClient.OpenWithManualConflictResolution("SaveGame", GoogleConflictCallback, (status, metadata) => {
+            googleSavedGame = metadata;
+            GoogleCompleteOpenCallback(status, metadata);
+        });
     }
 
+    /// <summary>
+    /// Writes the store to the Google saved game once it is open.
+    /// </summary>
     public void GoogleCloudSave()
     {
+        if (googleSavedGame != null)
+        {
+            GooglePlayGames.BasicApi.SavedGame.SavedGameClient.CommitUpdate(googleSavedGame, System.Text.Encoding.UTF8.GetBytes(RunnerSaveGame.Store.Save()), OnGoogleSavedGameWritten);
+        }
     }
 
     public void OnGoogleSavedGameWritten(GooglePlayGames.BasicApi.SavedGame.SavedGameRequestStatus status, GooglePlayGames.BasicApi.SavedGame.ISavedGameMetadata game)

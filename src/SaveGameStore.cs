@@ -158,7 +158,7 @@ public class SaveGameStore
             stringBuilder.Append(": ");
 
             // Number formatting from YamlDotNet keeps the float readable by the YAML loader.
-            stringBuilder.Append(YamlDotNet.Serialization.YamlFormatter.FormatNumber(keyValue.Value));
+            stringBuilder.Append(YamlDotNet.Serialization.YamlFormatter.Default.FormatNumber(keyValue.Value));
 
             stringBuilder.AppendLine();
         }
@@ -390,8 +390,7 @@ public class SaveGameStore
         LoadIntFromPrefs("PowerUpStoreOpened");
         LoadIntFromPrefs("EndlessTutorialComplete");
         LoadIntFromPrefs("KongregateIncentiveGiven");
-        // This key is read as an int here, but RunnerSaveGame reads it as a string.
-        LoadIntFromPrefs("LevelVariation");
+        LoadStringFromPrefs("LevelVariation");
         LoadIntFromPrefs("EndlessRecord[endlessCity.yaml]");
         LoadIntFromPrefs("EndlessRecord[endlessJunk.yaml]");
         LoadIntFromPrefs("EndlessRecord[endlessRuins.yaml]");

@@ -1,0 +1,7 @@
+using System;
+
+public class AdViewsInDay
+{
+    public DateTime Day;
+    public int AdsLeft;
+}

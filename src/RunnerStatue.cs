@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// A statue of the map. While its completion sequence runs, the map's complete-statue camera draws it.
+/// </summary>
+public class RunnerStatue : MonoBehaviour
+{
+    public void RunCompleteSequence()
+    {
+        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.EnableCompleteStatueCamera();
+    }
+
+    public void RunCompleteSequenceOutro()
+    {
+        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.DisableCompleteStatueCamera();
+    }
+}
