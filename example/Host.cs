@@ -137,7 +137,7 @@ public static class Host
             foreach (RunnerStatue statue in UnityEngine.Object.FindObjectOfType(typeof(RunnerMenu)) is RunnerMenu menu ? menu.StatuesParent.GetComponentsInChildren<RunnerStatue>() : new RunnerStatue[0])
             {
                 IEnumerable<string> parts = statue.GetComponentsInChildren<Renderer>().Where(r => r.enabled).Select(r => r.name);
-                screen.Append(statue.name + " shows " + string.Join(" ", parts) + "\n");
+                screen.Append((statue.name + " shows " + string.Join(" ", parts)).TrimEnd() + "\n");
             }
         }
         if (BulletBoy.Instance != null)

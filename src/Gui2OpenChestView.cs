@@ -5,6 +5,8 @@ public class Gui2OpenChestView : Gui2View
 {
     public readonly Gui2Button NextButton;
     private readonly Gui2Label piece;
+    private int statue;
+    private int part;
 
     public Gui2OpenChestView()
     {
@@ -14,7 +16,13 @@ public class Gui2OpenChestView : Gui2View
 
     public void ShowAnimated(int statue, int part)
     {
-        piece.text = StatueMeshes.Instance.Statues[statue].PartNames[part];
+        this.statue = statue;
+        this.part = part;
         Show();
+    }
+
+    public override void Refresh()
+    {
+        piece.text = StatueMeshes.Instance.Statues[statue].PartNames[part];
     }
 }

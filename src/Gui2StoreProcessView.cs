@@ -20,6 +20,6 @@ public class Gui2StoreProcessView : Gui2View
     public void StoreError(string error)
     {
         Show();
-        message.text = "Store error " + error;
+        message.text = error.Length > 0 ? "Store error: " + error : "Store error";
     }
 }

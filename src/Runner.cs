@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Runs a level. On its first tick it reads the level from the level table, lays the sections out end to end
-/// (generating those that have a BezierGenerator) and starts every script (Init, then LevelFirstStart). When
+/// (generating those that have a BezierGenerator) and starts every script: Init, the reset to the first
+/// checkpoint (CheckpointReset), then LevelFirstStart. When
 /// the hero's death is final, play restarts from the checkpoint; once the hero has arrived through the end
 /// cannon, the level is saved completed, the next one playable, and the game goes back to the map.
 /// </summary>
@@ -87,6 +88,7 @@ public class Runner : SingletonMonoBehaviour<Runner>
         {
             script.Init();
         }
+        Restart();
         foreach (BaseMonoBehaviour script in Registered.ToArray())
         {
             script.LevelFirstStart();

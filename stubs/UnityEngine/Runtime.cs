@@ -120,10 +120,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs one frame; false once the application has quit.
+        /// Runs one frame; false when the application quit in it.
         /// </summary>
         public static bool RunFrame()
         {
+            quit = false;
             Engine.Frame();
             return !quit;
         }
