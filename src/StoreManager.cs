@@ -311,7 +311,16 @@ public class StoreManager : SingletonMonoBehaviour<StoreManager>
 
     void PlatformRestoreTransactions()
     {
-        
+        // Google Play restores by listing what is owned again. Its answer queues the owned purchases for
+        // verification, which the restore transaction then waits for.
+        GoogleIABManager.queryInventorySucceededEvent += RestoredInventory;
+        GoogleIAB.queryInventory(ListProductIds());
+    }
+
+    void RestoredInventory(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
+    {
+        GoogleIABManager.queryInventorySucceededEvent -= RestoredInventory;
+        transactionState = TransactionState.WaitingConfirmation;
     }
     
     private void PlatformFinishPendingTransactions()

@@ -47,6 +47,24 @@ public class StoreTests
     }
 
     [Fact]
+    public void RestoreAppliesOwnedPurchasesAgain()
+    {
+        Play.Start("Menu");
+        StoreManager store = SingletonMonoBehaviour<StoreManager>.Instance;
+        GoogleIAB.PayNextPurchase();
+        KongregateAPI.GetAPI().Mtx.AcceptNextReceipt();
+        store.RunCoroutine(store.BuyMarketItem(StoreManager.CoinDoubler));
+        Play.Do("frames 3");
+        Assert.True(RunnerSaveGame.HasCoinDoubler);
+        RunnerSaveGame.SetPowerUpOwned(StoreManager.CoinDoubler, false);
+        KongregateAPI.GetAPI().Mtx.AcceptNextReceipt();
+        store.RunCoroutine(store.RestoreTransactions());
+        Play.Do("frames 3");
+        Assert.True(RunnerSaveGame.HasCoinDoubler);
+        Assert.False(Gui2.Instance.StoreProcessView.Visible);
+    }
+
+    [Fact]
     public void OnePurchaseRunsAtATime()
     {
         Play.Start("Menu");
