@@ -51,10 +51,14 @@ public class LevelTests
         Assert.False(Play.Find<Camera>("Main Camera").enabled);
         Assert.True(RunnerSaveGame.GetLevel(1).Completed && RunnerSaveGame.GetLevel(1).PieceGrabbed);
         Assert.True(RunnerSaveGame.GetLevel(2).Playable);
+        Play.Do("frames 20");
         end.Reset();
+        Vector3 still = Hero.EndLevelCamera.transform.localPosition;
+        Play.Do("frames 2");
+        Assert.Equal(still, Hero.EndLevelCamera.transform.localPosition);
         Assert.True(Play.Find<Camera>("Main Camera").enabled);
         Assert.DoesNotContain("End Lvl 3D Ambience Loop", MainAudio.Playing);
-        Play.Do("frames 100");
+        Play.Do("frames 80");
         Assert.NotNull(SingletonMonoBehaviour<RunnerMenu>.Instance);
     }
 

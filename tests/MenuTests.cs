@@ -16,11 +16,14 @@ public class MenuTests
         Assert.True(Gui2.Instance.CompleteStatueView.Visible);
         GameObject statueCamera = Play.Find<RunnerMenuCamera>("MenuCamera").CompleteStatueCamera.gameObject;
         Assert.True(statueCamera.activeSelf);
+        int statues = 1 << LayerMask.NameToLayer("Statues");
+        Assert.Equal(0, Camera.main.cullingMask & statues);
         Play.Do("click CompleteStatueView.ContinueButton");
         Assert.Equal("1,000 coins", Gui2.Instance.CompleteStatueRewardView.CoinsText.text);
         Play.Do("click CompleteStatueRewardView.ContinueButton");
         Assert.Equal(GameVars.CoinsPerCompleteStatue, RunnerSaveGame.TotalCoins);
         Assert.False(statueCamera.activeSelf);
+        Assert.Equal(statues, Camera.main.cullingMask & statues);
         Assert.Contains("CompleteStatue1", SingletonMonoBehaviour<Achievements.AchievementManager>.Instance.Unlocked);
         Assert.True(RunnerSaveGame.GetLevel(2).PieceChecked && RunnerSaveGame.GetLevel(2).CompletedChecked);
     }
