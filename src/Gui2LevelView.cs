@@ -10,7 +10,6 @@ public class Gui2LevelView : Gui2View
     {
         title = AddLabel("Title");
         PlayButton = AddButton("PlayButton");
-        AddButton("CloseButton", Hide);
     }
 
     public void ShowWithLevel(RunnerLevel level)
