@@ -1,5 +1,6 @@
 /// <summary>
-/// Presents the endless levels once they are unlocked; until it is dismissed it takes every touch.
+/// Presents the endless levels once they are unlocked; until it is dismissed the map camera
+/// does not drag (Gui2.OnlyTouchView).
 /// </summary>
 public class Gui2EndlessTutorialView : Gui2View
 {

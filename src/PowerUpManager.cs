@@ -42,8 +42,8 @@ public class PowerUp
 }
 
 /// <summary>
-/// The multi-BB power-up: copies of the hero fly beside it. A copy that hits an obstacle expires; one that
-/// touches a cannon stops there and waits in it.
+/// The multi-BB power-up handles the hits and cannon entries of the hero's copies. A copy that hits an obstacle
+/// expires; one that touches a cannon stops there and waits in it.
 /// </summary>
 public class MultiBBPowerUp
 {

@@ -5,8 +5,9 @@ using UnityEngine;
 /// Runs a level. On its first tick it reads the level from the level table, lays the sections out end to end
 /// (generating those that have a BezierGenerator) and starts every script: Init, the reset to the first
 /// checkpoint (CheckpointReset), then LevelFirstStart. When
-/// the hero's death is final, play restarts from the checkpoint; once the hero has arrived through the end
-/// cannon, the level is saved completed, the next one playable, and the game goes back to the map.
+/// the hero's death is final, play restarts from the first checkpoint (the start cannon); once the hero has
+/// arrived through the end cannon, the level is saved completed, the next one playable, and the game goes back
+/// to the map.
 /// </summary>
 public class Runner : SingletonMonoBehaviour<Runner>
 {
@@ -109,7 +110,7 @@ public class Runner : SingletonMonoBehaviour<Runner>
             RunnerSaveGame.SaveLevel(next);
         }
         yield return TickerWait.ForSeconds(LeaveDelay);
-        EndCannon.Leave(delegate { Application.LoadLevel("Menu"); });
+        EndCannon.Leave(delegate { EndCannon.Reset(); Application.LoadLevel("Menu"); });
     }
 
     private void LayOutSections()

@@ -1,6 +1,7 @@
 // Stand-in for the Google Play in-app billing plug-in (GoogleIAB, GoogleIABManager). Billing is supported,
 // every queried product has a price, nothing is owned, and a purchase is answered unpaid unless a test has
-// called PayNextPurchase. Answers come on the next frame, as from the store's own process.
+// called PayNextPurchase. Answers come in the manager's next Update;
+// one queued by a handler during that Update arrives in the same frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -51,15 +51,15 @@ public class LevelTests
         Assert.False(Play.Find<Camera>("Main Camera").enabled);
         Assert.True(RunnerSaveGame.GetLevel(1).Completed && RunnerSaveGame.GetLevel(1).PieceGrabbed);
         Assert.True(RunnerSaveGame.GetLevel(2).Playable);
-        Play.Do("frames 20");
-        end.Reset();
-        Vector3 still = Hero.EndLevelCamera.transform.localPosition;
-        Play.Do("frames 2");
-        Assert.Equal(still, Hero.EndLevelCamera.transform.localPosition);
-        Assert.True(Play.Find<Camera>("Main Camera").enabled);
-        Assert.DoesNotContain("End Lvl 3D Ambience Loop", MainAudio.Playing);
-        Play.Do("frames 80");
+        Camera main = Play.Find<Camera>("Main Camera");
+        Transform endCamera = Hero.EndLevelCamera.transform;
+        Play.Do("frames 100");
         Assert.NotNull(SingletonMonoBehaviour<RunnerMenu>.Instance);
+        Assert.True(main.enabled);
+        Assert.DoesNotContain("End Lvl 3D Ambience Loop", MainAudio.Playing);
+        Vector3 still = endCamera.localPosition;
+        Play.Do("frames 2");
+        Assert.Equal(still, endCamera.localPosition);
     }
 
     [Fact]
