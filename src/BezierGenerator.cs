@@ -49,7 +49,7 @@ public class BezierGenerator : MonoBehaviour
                 newPoint.transform.parent = transform;
                 // The first point of each template is moved onto the current end, and the offset
                 // it needed is applied to the rest of that template's points.
-                if (offset == Vector3.zero)
+                if (i == 0)
                 {
                     // Only the very first curve keeps its start point; later curves start on the
                     // previous curve's last point, so adding it again would duplicate a control

@@ -69,11 +69,11 @@ public class BulletBoyClone : Cannoneer
     {
         Rigidbody body = GetComponentInChildren<Rigidbody>();
         // Moves to the ragdoll layer and turns into a solid physics body that inherits half of the
-        // hero's speed.
+        // clone's own speed.
         body.gameObject.layer = ragdollLayer;
         body.isKinematic = false;
         body.useGravity = true;
-        body.velocity = BulletBoy.Speed / 2 + UnityEngine.Random.onUnitSphere / 4;
+        body.velocity = Speed / 2 + UnityEngine.Random.onUnitSphere / 4;
         body.GetComponent<Collider>().isTrigger = false;
     }
 }

@@ -90,6 +90,9 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
                     // A grabbed piece that has not been shown yet becomes the one to reveal. Its
                     // flag is saved now, so the reveal plays only once even if it is interrupted.
                     if (!save.PieceChecked) {
+                        if (partComponent != null) {
+                            EnablePartRenderers(partComponent, true);
+                        }
                         partComponent = part;
                         partLevel = level;
                         save.PieceChecked = true;
@@ -117,7 +120,7 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
                 // A statue counts as complete only when every piece is both grabbed and already
                 // checked. A statue whose last piece is being revealed now is finished later by
                 // the reveal.
-                complete = complete && save.PieceGrabbed && save.PieceChecked;
+                complete = complete && save.PieceGrabbed && save.PieceChecked && levels[j] != partLevel;
             }
             if (complete) {
                 SingletonMonoBehaviour<Achievements.AchievementManager>.Instance.CompleteStatue(i + 1);

@@ -50,6 +50,7 @@ public class RunnerMenuCamera : SingletonMonoBehaviour<RunnerMenuCamera> {
             // The sign is flipped because the map moves opposite to the finger. ZScale turns
             // pixels per second into world units per second.
             vel = -velocityTracker.ComputeCurrentVelocity(1) * ZScale;
+            HaltCoroutine(inertiaCoroutine);
             RunCoroutine(inertiaCoroutine = Inertia());
         }
 
@@ -263,6 +264,7 @@ public class RunnerMenuCamera : SingletonMonoBehaviour<RunnerMenuCamera> {
         if (animated) {
             RunCoroutine(MoveBackCoroutine(other.transform.position, other.transform.rotation, other.GetComponent<CameraHorizontalFov>().HorizontalFieldOfView, animationTime));
         } else {
+            CloseUp = false;
             transform.position = other.transform.position;
             transform.rotation = other.transform.rotation;
             GetComponent<Camera>().GetComponent<CameraHorizontalFov>().HorizontalFieldOfView = other.GetComponent<CameraHorizontalFov>().HorizontalFieldOfView;

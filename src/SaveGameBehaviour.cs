@@ -48,6 +48,7 @@ public class SaveGameBehaviour : BaseMonoBehaviour
         base.OnDestroy();
         if(instance == this) {
             instance = null;
+            creatingInstance = false;
         }
     }
 
@@ -94,8 +95,8 @@ public class SaveGameBehaviour : BaseMonoBehaviour
 
     static IEnumerator CreateInstance(Action onInstance)
     {
-        // The flag is never reset, so later calls only wait and never create a second object. If
-        // that object was destroyed, the action may run with no instance.
+        // While the flag is set, later calls only wait and never create a second object. It is
+        // reset when the instance is destroyed, so the next call creates a new one.
         if(!creatingInstance) {
             creatingInstance = true;
             var go = new GameObject("SaveGame");

@@ -95,8 +95,8 @@ public class SaveGameStore
 
     public void Merge(SaveGameStore store)
     {
-        // Keys not listed take the incoming value. Merging 80 into 120 gives 120 for
-        // CoinsIncomeGame but 80 for CoinsExpenses, since the smaller expense wins.
+        // Keys not listed take the incoming value. Merging 80 into 120 gives 120 for both
+        // CoinsIncomeGame and CoinsExpenses, so neither earnings nor spending are lost.
         foreach(var pair in store.intValues) {
             int value1 = pair.Value;
             if(intChooseGreater.Contains(pair.Key) ||
@@ -110,7 +110,7 @@ public class SaveGameStore
             else if(pair.Key == "CoinsExpenses") {
                 int value2;
                 if(intValues.TryGetValue(pair.Key, out value2)) {
-                    value1 = value2 < pair.Value ? value2 : pair.Value;
+                    value1 = value2 > pair.Value ? value2 : pair.Value;
                 }
             }
             intValues[pair.Key] = value1;

@@ -80,6 +80,9 @@ public class MenuTests
         Assert.Equal(new Vector3(0, 5, -30), Camera.main.transform.position);
         Assert.True(Gui2.Instance.EndlessButtonView.Visible);
         Assert.True(RunnerSaveGame.EndlessTutorialComplete);
+        Play.Do("click EndlessButtonView.Button", "frames 60");
+        SingletonMonoBehaviour<RunnerMenu>.Instance.MoveCameraToCurrentLevels(false);
+        Assert.True(SingletonMonoBehaviour<RunnerMenuCamera>.Instance.CanInteract);
     }
 
     [Fact]

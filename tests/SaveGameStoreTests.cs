@@ -22,7 +22,7 @@ public class SaveGameStoreTests
     }
 
     [Fact]
-    public void MergeKeepsEarningsProgressAndTheSmallerExpense()
+    public void MergeKeepsEarningsProgressAndTheLargerExpense()
     {
         SaveGameStore local = new SaveGameStore();
         local.SetInt("CoinsIncomeGame", 120);
@@ -42,7 +42,7 @@ public class SaveGameStoreTests
         bool changed = false;
         local.Changed += () => changed = true;
         local.Merge(cloud);
-        Assert.Equal((120, 30, 70, 1, 0), (local.GetInt("CoinsIncomeGame"), local.GetInt("CoinsExpenses"), local.GetInt("EndlessRecord[endlessCity.yaml]"), local.GetInt("PowerUpOwned[Dive]"), local.GetInt("Counter")));
+        Assert.Equal((120, 50, 70, 1, 0), (local.GetInt("CoinsIncomeGame"), local.GetInt("CoinsExpenses"), local.GetInt("EndlessRecord[endlessCity.yaml]"), local.GetInt("PowerUpOwned[Dive]"), local.GetInt("Counter")));
         Assert.Equal(0.5f, local.GetFloat("Volume"));
         RunnerLevelSave level = RunnerLevelSave.FromJson(local.GetString("RunnerLevel[0]"));
         Assert.True(level.Completed && level.PieceGrabbed);
