@@ -123,8 +123,8 @@ public static class RunnerSaveGame
     private static string LevelKey(int level) { return "RunnerLevel[" + level + "]"; }
 
     /// <summary>
-    /// Kept as three counters so a merge can take the larger income and the smaller expense per
-    /// key. Example: store 100, game 50, expenses 30 gives 120.
+    /// Kept as three counters so a merge can take the larger value of each and lose neither
+    /// income nor spending. Example: store 100, game 50, expenses 30 gives 120.
     /// </summary>
     public static int TotalCoins {
         get {
