@@ -70,7 +70,7 @@ public static class Host
         Gui2 gui = Gui2.Instance;
         if (parts[0] == "LevelButtons")
         {
-            Gui2LevelButton levelButton = SingletonMonoBehaviour<LevelButtons>.Instance.Buttons[int.Parse(parts[1])];
+            Gui2LevelButton levelButton = LevelButtons.Instance.Buttons[int.Parse(parts[1])];
             gui.Press(levelButton);
             gui.Release(levelButton.Tap);
             return "";
@@ -131,9 +131,9 @@ public static class Host
         {
             screen.AppendFormat(CultureInfo.InvariantCulture, "camera {0} at {1} fov {2:F1}\n", camera.name, camera.transform.position, camera.fieldOfView);
         }
-        if (SingletonMonoBehaviour<LevelButtons>.HasInstance())
+        if (LevelButtons.HasInstance())
         {
-            screen.Append("levels " + string.Join(" ", SingletonMonoBehaviour<LevelButtons>.Instance.Buttons.Select(b => b.State)) + "\n");
+            screen.Append("levels " + string.Join(" ", LevelButtons.Instance.Buttons.Select(b => b.State)) + "\n");
             foreach (RunnerStatue statue in UnityEngine.Object.FindObjectOfType(typeof(RunnerMenu)) is RunnerMenu menu ? menu.StatuesParent.GetComponentsInChildren<RunnerStatue>() : new RunnerStatue[0])
             {
                 IEnumerable<string> parts = statue.GetComponentsInChildren<Renderer>().Where(r => r.enabled).Select(r => r.name);

@@ -21,6 +21,6 @@ public class ElderIntro : SingletonMonoBehaviour<ElderIntro>
     {
         this.PlayAnimation("Intro");
         yield return TickerWait.ForAnimation(this);
-        yield return TickerWait.ForCoroutine(SingletonMonoBehaviour<RunnerMenu>.Instance.StatueAnimation(level, part, null, true));
+        yield return TickerWait.ForCoroutine(RunnerMenu.Instance.StatueAnimation(level, part, null, true));
     }
 }

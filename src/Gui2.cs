@@ -23,9 +23,9 @@ public class Gui2 : SingletonMonoBehaviour<Gui2>
     public readonly Gui2DownloadingView DownloadingView = new Gui2DownloadingView();
     public readonly Gui2View DrillHeadHintView = new Gui2View();
     public readonly Gui2EndGameView EndGameView = new Gui2EndGameView();
-    public readonly Gui2ButtonView EndlessButtonView = new Gui2ButtonView(delegate { SingletonMonoBehaviour<RunnerMenu>.Instance.ShowEndless(); });
+    public readonly Gui2ButtonView EndlessButtonView = new Gui2ButtonView(delegate { RunnerMenu.Instance.ShowEndless(); });
     public readonly Gui2EndlessTutorialView EndlessTutorialView = new Gui2EndlessTutorialView();
-    public readonly Gui2ButtonView LevelsButtonView = new Gui2ButtonView(delegate { SingletonMonoBehaviour<RunnerMenu>.Instance.ShowLevels(); });
+    public readonly Gui2ButtonView LevelsButtonView = new Gui2ButtonView(delegate { RunnerMenu.Instance.ShowLevels(); });
     public readonly Gui2LevelView LevelView = new Gui2LevelView();
     public readonly Gui2OpenChestView OpenChestView = new Gui2OpenChestView();
     public readonly Gui2View PauseView = new Gui2View();

@@ -20,7 +20,7 @@ public class Gui2LevelButton : MonoBehaviour
     {
         if (RunnerSaveGame.GetLevel(LevelIndex).Playable)
         {
-            SingletonMonoBehaviour<RunnerMenu>.Instance.SelectLevel(LevelIndex);
+            RunnerMenu.Instance.SelectLevel(LevelIndex);
         }
     }
 }

@@ -43,7 +43,7 @@ public class Gui2ReviveView : Gui2View
         if (revive.Value)
         {
             RunnerSaveGame.AddRevives(-1);
-            SingletonMonoBehaviour<Runner>.Instance.Revive();
+            Runner.Instance.Revive();
         }
     }
 }

@@ -18,7 +18,7 @@ public class Gui2StoreView : Gui2View
     {
         Buttons.RemoveRange(1, Buttons.Count - 1);
         Labels.RemoveRange(1, Labels.Count - 1);
-        StoreManager store = SingletonMonoBehaviour<StoreManager>.Instance;
+        StoreManager store = StoreManager.Instance;
         foreach (StoreItem pack in store.CurrencyPacks)
         {
             if (pack.CurrencyId == currencyId)

@@ -30,7 +30,7 @@ public class PowerUpManager : SingletonMonoBehaviour<PowerUpManager>
 
     private void Unlock()
     {
-        int level = SingletonMonoBehaviour<Runner>.Instance.LoadLevel;
+        int level = Runner.Instance.LoadLevel;
         Bouncy.Enabled = level >= GameVars.EnableBounceLevel - 1;
         DrillHead.Enabled = level >= GameVars.EnableDrillHeadLevel - 1;
     }

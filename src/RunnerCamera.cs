@@ -13,7 +13,7 @@ public class RunnerCamera : SingletonMonoBehaviour<RunnerCamera>
     {
         base.Init();
 
-        focusCamera = SingletonMonoBehaviour<FocusCamera>.Instance;
+        focusCamera = FocusCamera.Instance;
 
         LocalTickerAdd(TickerPriority.AfterBulletBoy, Tick);
     }
@@ -49,8 +49,8 @@ public class RunnerCamera : SingletonMonoBehaviour<RunnerCamera>
 
         // Hold the camera at the last good spot when the hero drops below the sections, when the
         // level ends, or once FollowAfterDeathTime has passed since dying.
-        if (SingletonMonoBehaviour<Runner>.Instance.IsBelowSections(BulletBoy) ||
-            SingletonMonoBehaviour<Runner>.Instance.LevelEnded ||
+        if (Runner.Instance.IsBelowSections(BulletBoy) ||
+            Runner.Instance.LevelEnded ||
             ((dieTime != 0.0F) && (GameTime.FixedTime - dieTime > FollowAfterDeathTime))) {
             focusCamera.CustomTarget = lastTargetNotFalling;
             return;
@@ -72,20 +72,20 @@ public class RunnerCamera : SingletonMonoBehaviour<RunnerCamera>
         // EdgeDistance 5, the target sits 3 units ahead of him.
         target.x += distanceFromCenter - EdgeDistance;
 
-        var path = SingletonMonoBehaviour<Runner>.Instance.CurrentScene.Path;
+        var path = Runner.Instance.CurrentScene.Path;
 
         // With a wind path and the end cannon not yet fired, look 2 units further ahead. Height
         // follows the path 1 unit beyond that.
         if ((path != null) && (BulletBoy.Wind != null) &&
-            !SingletonMonoBehaviour<Runner>.Instance.IsEndCannonFired) {
+            !Runner.Instance.IsEndCannonFired) {
             target.x += 2.0F;
             target.y = path.GetPathPosition(path.GetPointAtX(target.x + 1.0F)).y;
         }
 
         // Never let the camera fall behind the wall. The clamp keeps the wall 3 units inside the
         // left edge.
-        if (SingletonMonoBehaviour<Runner>.Instance.Wall != null) {
-            var wallX = SingletonMonoBehaviour<Runner>.Instance.Wall.transform.position.x +
+        if (Runner.Instance.Wall != null) {
+            var wallX = Runner.Instance.Wall.transform.position.x +
                 distanceFromCenter - 3.0F;
             if (target.x < wallX) {
                 target.x = wallX;

@@ -30,7 +30,7 @@ public class RunnerEndCannon : BaseMonoBehaviour {
         // On entry the wall stops and the hero becomes invincible, so nothing can kill him while
         // the launch plays out.
         cannon.OnEnter += delegate {
-            SingletonMonoBehaviour<Runner>.Instance.Wall.StopMoving();
+            Runner.Instance.Wall.StopMoving();
             BulletBoy.Invincible = true;
             cannon.KeepAliveAlways = true;
 

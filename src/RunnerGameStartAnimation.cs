@@ -38,7 +38,7 @@ public class RunnerGameStartAnimation : BaseMonoBehaviour {
 
     public override void LevelFirstStart() {
         // Only the section that opens the first scene's sequence plays the intro.
-        if (SingletonMonoBehaviour<Runner>.Instance.Scenes[0].SectionSequence[0].Section
+        if (Runner.Instance.Scenes[0].SectionSequence[0].Section
             != GetComponent<RunnerSection>()) {
             return;
         }
@@ -77,7 +77,7 @@ public class RunnerGameStartAnimation : BaseMonoBehaviour {
             ActivateRenderers(go, false);
         }
         foreach (Ability ability in
-                 SingletonMonoBehaviour<PowerUpManager>.Instance.GetComponentsInChildren<Ability>()) {
+                 PowerUpManager.Instance.GetComponentsInChildren<Ability>()) {
             ability.Visible = false;
         }
 
@@ -128,7 +128,7 @@ public class RunnerGameStartAnimation : BaseMonoBehaviour {
             ActivateRenderers(go, true);
         }
         foreach (Ability ability in
-                 SingletonMonoBehaviour<PowerUpManager>.Instance.GetComponentsInChildren<Ability>()) {
+                 PowerUpManager.Instance.GetComponentsInChildren<Ability>()) {
             ability.Visible = true;
         }
     }

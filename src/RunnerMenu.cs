@@ -62,8 +62,8 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
 
     public void Restart() {
         RunnerSaveGame.EnableSave = true;
-        if (SingletonMonoBehaviour<ElderIntro>.HasInstance()) {
-            SingletonMonoBehaviour<ElderIntro>.Instance.Reset();
+        if (ElderIntro.HasInstance()) {
+            ElderIntro.Instance.Reset();
         }
         // The menu root may have been turned off, so it is turned back on before any statue
         // lookups.
@@ -72,7 +72,7 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
 
         Gui2.RunOnInstance(this, () => {
             ShowTreeGui();
-            Gui2.Instance.MainCamera = SingletonMonoBehaviour<RunnerMenuCamera>.Instance.GetComponent<Camera>();
+            Gui2.Instance.MainCamera = RunnerMenuCamera.Instance.GetComponent<Camera>();
         });
 
         // When several levels are pending, the last one in level order wins for both the piece
@@ -123,7 +123,7 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
                 complete = complete && save.PieceGrabbed && save.PieceChecked && levels[j] != partLevel;
             }
             if (complete) {
-                SingletonMonoBehaviour<Achievements.AchievementManager>.Instance.CompleteStatue(i + 1);
+                Achievements.AchievementManager.Instance.CompleteStatue(i + 1);
                 Animation statueAnimation = Statues[i].gameObject.GetComponentInChildren<Animation>();
                 if (statueAnimation != null) {
                     AnimationClip endClip = statueAnimation.GetClip("End");
@@ -140,8 +140,8 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
             // The reveal for the first level is handed to the intro sequence. If the intro is not
             // present, no reveal happens.
             if (partLevel.Index == 0) {
-                if (SingletonMonoBehaviour<ElderIntro>.HasInstance()) {
-                    SingletonMonoBehaviour<ElderIntro>.Instance.Run(partLevel, partComponent);
+                if (ElderIntro.HasInstance()) {
+                    ElderIntro.Instance.Run(partLevel, partComponent);
                 }
             } else {
                 RunCoroutine(StatueAnimation(partLevel, partComponent, newCompletedLevel));
@@ -156,14 +156,14 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
         UpdateLevelButtons();
         MainAudio.FadeIn("musicFadeVolume", 0.3f);
 
-        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.Restart();
+        RunnerMenuCamera.Instance.Restart();
 
         EndlessButtons.Setup();
     }
 
     public void UpdateLevelButtons() {
-        for (var i = 0; i < SingletonMonoBehaviour<LevelButtons>.Instance.Buttons.Length; i++) {
-            var levelButton = SingletonMonoBehaviour<LevelButtons>.Instance.Buttons[i];
+        for (var i = 0; i < LevelButtons.Instance.Buttons.Length; i++) {
+            var levelButton = LevelButtons.Instance.Buttons[i];
             levelButton.Setup();
         }
     }
@@ -216,7 +216,7 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
         var level = RunnerLevels.GetLevel(levelIndex);
         if (level != null) {
             var statuePos = GameObjectExtension.FindChild(Statues[level.Statue].transform, "CameraLevels");
-            SingletonMonoBehaviour<RunnerMenuCamera>.Instance.MoveBackTo(statuePos.GetComponent<Camera>(), animated);
+            RunnerMenuCamera.Instance.MoveBackTo(statuePos.GetComponent<Camera>(), animated);
         }
     }
 
@@ -237,19 +237,19 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
         Gui2.Instance.EndlessTutorialView.DoTutorial();
 
         if (GameVars.EndlessCityEnabled) {
-            SingletonMonoBehaviour<Achievements.AchievementManager>.Instance.UnlockEndlessCity();
+            Achievements.AchievementManager.Instance.UnlockEndlessCity();
         }
 
         if (GameVars.EndlessJunkEnabled) {
-            SingletonMonoBehaviour<Achievements.AchievementManager>.Instance.UnlockEndlessWreck();
+            Achievements.AchievementManager.Instance.UnlockEndlessWreck();
         }
 
         if (GameVars.EndlessRuinsEnabled) {
-            SingletonMonoBehaviour<Achievements.AchievementManager>.Instance.UnlockEndlessRuins();
+            Achievements.AchievementManager.Instance.UnlockEndlessRuins();
         }
 
         if (GameVars.EndlessMinesEnabled) {
-            SingletonMonoBehaviour<Achievements.AchievementManager>.Instance.UnlockEndlessMines();
+            Achievements.AchievementManager.Instance.UnlockEndlessMines();
         }
     }
 
@@ -259,11 +259,11 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
     /// end.
     /// </summary>
     public IEnumerator StatueAnimation(RunnerLevel partLevel, Component part, RunnerLevel newCompletedLevel, bool animateCloseup = false) {
-        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.EnableDrag = false;
+        RunnerMenuCamera.Instance.EnableDrag = false;
         var statue = Statues[partLevel.Statue];
         var closeup = GameObjectExtension.FindChild(statue.transform, "CameraCloseup");
 
-        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.CloseUpTo(closeup.GetComponent<Camera>(), animateCloseup);
+        RunnerMenuCamera.Instance.CloseUpTo(closeup.GetComponent<Camera>(), animateCloseup);
 
         bool openChestFinished = false;
         Gui2.RunOnInstance(this, () => {
@@ -297,7 +297,7 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
         statue.transform.PlayAnimation(part.name);
 
         if (completeStatue) {
-            SingletonMonoBehaviour<Achievements.AchievementManager>.Instance.CompleteStatue(partLevel.Statue + 1);
+            Achievements.AchievementManager.Instance.CompleteStatue(partLevel.Statue + 1);
             // When the statue is complete, the follow-up (reward, coins, ending or rating prompt)
             // runs from the completion buttons, not from the end of this coroutine.
             Gui2.Instance.CompleteStatueView.ContinueButton.Click = () => {
@@ -343,7 +343,7 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
         }
 
         yield return TickerWait.ForUpdate(TickerPriority.First);
-        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.EnableDrag = true;
+        RunnerMenuCamera.Instance.EnableDrag = true;
     }
 
     private void ShowRateUs(RunnerLevel newCompletedLevel) {
@@ -365,7 +365,7 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
 
     void ShowEndGame() {
         // The close-up to the end-game camera takes 2 seconds, not the default time.
-        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.CloseUpTo(CameraEndGame, true, 2);
+        RunnerMenuCamera.Instance.CloseUpTo(CameraEndGame, true, 2);
         Gui2.RunOnInstance(this, () => {
             HideTreeGui();
             Gui2.Instance.EndGameView.ShowWithDelay();
@@ -376,7 +376,7 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
         Gui2.Instance.LevelView.HideAnimated();
         Runner.NextLoadLevel = levelNumber;
         MainAudio.FadeOut("musicFadeVolume", 0.3f);
-        SingletonMonoBehaviour<LoadingScreen>.Instance.LoadGameLevel();
+        LoadingScreen.Instance.LoadGameLevel();
     }
 
     private static void EnablePartRenderers(Component c, bool enabled) {
@@ -391,7 +391,7 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
 
     public void ShowLevels() {
         Gui2.Instance.LevelsButtonView.HideAnimated();
-        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.MoveBack();
+        RunnerMenuCamera.Instance.MoveBack();
         RunWithDelay(Gui2.Instance.EndlessButtonView.ShowAnimated, 0.5f);
     }
 
@@ -399,7 +399,7 @@ public class RunnerMenu : SingletonMonoBehaviour<RunnerMenu> {
         EndlessButtons.Setup();
 
         Gui2.Instance.EndlessButtonView.HideAnimated();
-        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.CloseUpTo(CameraEndless, true);
+        RunnerMenuCamera.Instance.CloseUpTo(CameraEndless, true);
         RunWithDelay(Gui2.Instance.LevelsButtonView.ShowAnimated, 0.5f);
     }
 }

@@ -282,7 +282,7 @@ public class RunnerMenuCamera : SingletonMonoBehaviour<RunnerMenuCamera> {
     /// </summary>
     public bool CanInteract {
         get {
-            return !(CloseUp || SingletonMonoBehaviour<RunnerMenu>.Instance.GuiOnTop ||
+            return !(CloseUp || RunnerMenu.Instance.GuiOnTop ||
                     Gui2.HasInstance() && Gui2.Instance.OnlyTouchView != null ||
                     Animating || !EnableDrag || Gui2.HasInstance() && Gui2.Instance.SettingsView.OpenOrPressed ||
                     Gui2.HasInstance() && Gui2.Instance.OpenChestView.Visible ||

@@ -7,11 +7,11 @@ public class RunnerStatue : MonoBehaviour
 {
     public void RunCompleteSequence()
     {
-        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.EnableCompleteStatueCamera();
+        RunnerMenuCamera.Instance.EnableCompleteStatueCamera();
     }
 
     public void RunCompleteSequenceOutro()
     {
-        SingletonMonoBehaviour<RunnerMenuCamera>.Instance.DisableCompleteStatueCamera();
+        RunnerMenuCamera.Instance.DisableCompleteStatueCamera();
     }
 }

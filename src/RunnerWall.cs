@@ -16,7 +16,7 @@ public class RunnerWall : BaseMonoBehaviour
     {
         base.Init();
         startPosition = transform.position;
-        speed = Speed * RunnerLevels.GetLevel(SingletonMonoBehaviour<Runner>.Instance.LoadLevel).WallSpeedMultiplier;
+        speed = Speed * RunnerLevels.GetLevel(Runner.Instance.LoadLevel).WallSpeedMultiplier;
         moving = true;
         LocalTickerAdd(TickerPriority.Default, Move);
     }

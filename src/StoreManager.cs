@@ -338,11 +338,11 @@ public class StoreManager : SingletonMonoBehaviour<StoreManager>
         {
             var transaction = transactionsToConfirm[0];
             string transactionId = transaction.orderId;
-            string status = SingletonMonoBehaviour<KongregateIntegration>.Instance.ReceiptStatus(transactionId);
+            string status = KongregateIntegration.Instance.ReceiptStatus(transactionId);
             if (status != "PROCESSING")
             {
                 Debug.Log("Verification for " + transactionId + " is " + status);
-                StoreItem storeItem = SingletonMonoBehaviour<StoreManager>.Instance.FindItem(transaction.productId);
+                StoreItem storeItem = Instance.FindItem(transaction.productId);
                 if (storeItem == null) Debug.Log("Couldn't find StoreItem with id " + transaction.productId);  
                 if (status == "VALID")
                 {
@@ -405,7 +405,7 @@ public class StoreManager : SingletonMonoBehaviour<StoreManager>
         // The purchase is queued before verification is requested, so PlatformReceiptValidation
         // can poll its orderId.
         transactionsToConfirm.Add(purchase);
-        SingletonMonoBehaviour<KongregateIntegration>.Instance.WaitForReceiptVerification(purchase.orderId, purchase);
+        KongregateIntegration.Instance.WaitForReceiptVerification(purchase.orderId, purchase);
         KongregateAPI.GetAPI().Mtx.VerifyGoogleReceipt(purchase.originalJson, purchase.signature);
     }
 

@@ -54,7 +54,7 @@ public class LevelTests
         Camera main = Play.Find<Camera>("Main Camera");
         Transform endCamera = Hero.EndLevelCamera.transform;
         Play.Do("frames 100");
-        Assert.NotNull(SingletonMonoBehaviour<RunnerMenu>.Instance);
+        Assert.NotNull(RunnerMenu.Instance);
         Assert.True(main.enabled);
         Assert.DoesNotContain("End Lvl 3D Ambience Loop", MainAudio.Playing);
         Vector3 still = endCamera.localPosition;
@@ -84,7 +84,7 @@ public class LevelTests
     public void GeneratedSectionChainsCurvesFromTheEndOfThePreviousSection()
     {
         Play.Start("Game", 1);
-        Runner runner = SingletonMonoBehaviour<Runner>.Instance;
+        Runner runner = Runner.Instance;
         Assert.Equal((450, "dusk"), (runner.RoundDistance, runner.Scenes[0].BackgroundOption));
         CameraPathBezier path = Play.Find<CameraPathBezier>("Section2");
         Vector3[] points = path.controlPoints.Select(point => point.transform.position).ToArray();

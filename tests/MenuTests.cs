@@ -24,7 +24,7 @@ public class MenuTests
         Assert.Equal(GameVars.CoinsPerCompleteStatue, RunnerSaveGame.TotalCoins);
         Assert.False(statueCamera.activeSelf);
         Assert.Equal(statues, Camera.main.cullingMask & statues);
-        Assert.Contains("CompleteStatue1", SingletonMonoBehaviour<Achievements.AchievementManager>.Instance.Unlocked);
+        Assert.Contains("CompleteStatue1", Achievements.AchievementManager.Instance.Unlocked);
         Assert.True(RunnerSaveGame.GetLevel(2).PieceChecked && RunnerSaveGame.GetLevel(2).CompletedChecked);
     }
 
@@ -51,7 +51,7 @@ public class MenuTests
         Play.Do("click LevelButtons.0");
         Assert.Contains("view LevelView Title=\"Level 1: Pedestal, Harbour\"", Host.Show());
         Play.Do("click LevelView.PlayButton", "frames 1");
-        Assert.Equal(0, SingletonMonoBehaviour<Runner>.Instance.LoadLevel);
+        Assert.Equal(0, Runner.Instance.LoadLevel);
         Assert.Equal(1, RunnerSaveGame.SelectedLevelNumber);
     }
 
@@ -59,7 +59,7 @@ public class MenuTests
     public void LevelInAContentBundleWaitsForItsDownload()
     {
         Play.Start("Menu", 0, Play.SaveGame(new RunnerLevelSave { LevelIndex = 4, Playable = true }));
-        Assert.Null(SingletonMonoBehaviour<AssetBundlesDownloader>.Instance.DownloadScene("RunnerCity"));
+        Assert.Null(AssetBundlesDownloader.Instance.DownloadScene("RunnerCity"));
         Play.Do("click LevelButtons.4");
         Assert.Contains("view DownloadingView Bundle=\"" + AssetBundlesAndroid.Bundles[2] + "\"", Host.Show());
         Assert.False(Gui2.Instance.LevelView.Visible);
@@ -81,8 +81,8 @@ public class MenuTests
         Assert.True(Gui2.Instance.EndlessButtonView.Visible);
         Assert.True(RunnerSaveGame.EndlessTutorialComplete);
         Play.Do("click EndlessButtonView.Button", "frames 60");
-        SingletonMonoBehaviour<RunnerMenu>.Instance.MoveCameraToCurrentLevels(false);
-        Assert.True(SingletonMonoBehaviour<RunnerMenuCamera>.Instance.CanInteract);
+        RunnerMenu.Instance.MoveCameraToCurrentLevels(false);
+        Assert.True(RunnerMenuCamera.Instance.CanInteract);
     }
 
     [Fact]

@@ -12,7 +12,7 @@ public class StoreTests
     public void StoreOpensWithThePacksAtTheirMarketPrices()
     {
         Play.Start("Menu");
-        Assert.All(SingletonMonoBehaviour<StoreManager>.Instance.Items, item => Assert.Equal("$0.99", item.MarketPrice));
+        Assert.All(StoreManager.Instance.Items, item => Assert.Equal("$0.99", item.MarketPrice));
         Assert.Contains("$0.99", Pomelo.Analytics.MarketPrices);
         Play.Do("click CurrencyCounterView.RevivesButton");
         Assert.Contains("view ReviveStoreView Total=\"3\" " + StoreManager.Revives20Pack + "=\"20 for $0.99\"", Host.Show());
@@ -50,7 +50,7 @@ public class StoreTests
     public void RestoreAppliesOwnedPurchasesAgain()
     {
         Play.Start("Menu");
-        StoreManager store = SingletonMonoBehaviour<StoreManager>.Instance;
+        StoreManager store = StoreManager.Instance;
         GoogleIAB.PayNextPurchase();
         KongregateAPI.GetAPI().Mtx.AcceptNextReceipt();
         store.RunCoroutine(store.BuyMarketItem(StoreManager.CoinDoubler));
