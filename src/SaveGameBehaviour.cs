@@ -171,7 +171,7 @@ public class SaveGameBehaviour : BaseMonoBehaviour
             yield break;
         }
 
-        if (((bool?)operation.result).HasValue && (bool)operation.result) {
+        if ((bool?)operation.result == true) {
             //iCloud Conflict
             Debug.Log("iCloud: Reading with conflicts");
 

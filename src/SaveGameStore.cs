@@ -44,19 +44,19 @@ public class SaveGameStore
     }
 
     /// <summary>
-    /// Each flag is ORed, so a level unlocked or completed on any device stays so. value1 is
-    /// changed in place and returned.
+    /// Each flag is ORed, so a level unlocked or completed on any device stays so. The first
+    /// level is changed in place and returned.
     /// </summary>
-    private RunnerLevelSave MergeRunnerLevel(RunnerLevelSave value1, RunnerLevelSave value2)
+    private RunnerLevelSave MergeRunnerLevel(RunnerLevelSave level, RunnerLevelSave other)
     {
-        value1.PieceChecked = value1.PieceChecked || value2.PieceChecked;
-        value1.PieceGrabbed = value1.PieceGrabbed || value2.PieceGrabbed;
-        value1.CompletedChecked = value1.CompletedChecked || value2.CompletedChecked;
-        value1.Completed = value1.Completed || value2.Completed;
-        value1.PlayableCheck = value1.PlayableCheck || value2.PlayableCheck;
-        value1.Playable = value1.Playable || value2.Playable;
+        level.PieceChecked = level.PieceChecked || other.PieceChecked;
+        level.PieceGrabbed = level.PieceGrabbed || other.PieceGrabbed;
+        level.CompletedChecked = level.CompletedChecked || other.CompletedChecked;
+        level.Completed = level.Completed || other.Completed;
+        level.PlayableCheck = level.PlayableCheck || other.PlayableCheck;
+        level.Playable = level.Playable || other.Playable;
 
-        return value1;
+        return level;
     }
 
     /// <summary>
@@ -98,38 +98,38 @@ public class SaveGameStore
         // Keys not listed take the incoming value. Merging 80 into 120 gives 120 for both
         // CoinsIncomeGame and CoinsExpenses, so neither earnings nor spending are lost.
         foreach(var pair in store.intValues) {
-            int value1 = pair.Value;
+            int merged = pair.Value;
             if(intChooseGreater.Contains(pair.Key) ||
                pair.Key.StartsWith("EndlessRecord[") ||
                pair.Key.StartsWith("PowerUpOwned[")) {
-                int value2;
-                if(intValues.TryGetValue(pair.Key, out value2)) {
-                    value1 = value2 > pair.Value ? value2 : pair.Value;
+                int current;
+                if(intValues.TryGetValue(pair.Key, out current)) {
+                    merged = current > pair.Value ? current : pair.Value;
                 }
             }
             else if(pair.Key == "CoinsExpenses") {
-                int value2;
-                if(intValues.TryGetValue(pair.Key, out value2)) {
-                    value1 = value2 > pair.Value ? value2 : pair.Value;
+                int current;
+                if(intValues.TryGetValue(pair.Key, out current)) {
+                    merged = current > pair.Value ? current : pair.Value;
                 }
             }
-            intValues[pair.Key] = value1;
+            intValues[pair.Key] = merged;
         }
         // Floats carry no rule, so the incoming copy always wins.
         foreach(var pair in store.floatValues) {
             floatValues[pair.Key] = pair.Value;
         }
         foreach(var pair in store.stringValues) {
-            string value1 = pair.Value;
+            string merged = pair.Value;
             if(pair.Key.StartsWith("RunnerLevel[")) {
-                string value2;
-                if(stringValues.TryGetValue(pair.Key, out value2)) {
+                string current;
+                if(stringValues.TryGetValue(pair.Key, out current)) {
                     // A level present in both copies is merged flag by flag. Bad JSON in either
                     // throws out of Merge before Changed is raised.
-                    value1 = MergeRunnerLevel(RunnerLevelSave.FromJson(pair.Value), RunnerLevelSave.FromJson(value2)).ToJson();
+                    merged = MergeRunnerLevel(RunnerLevelSave.FromJson(pair.Value), RunnerLevelSave.FromJson(current)).ToJson();
                 }
             }
-            stringValues[pair.Key] = value1;
+            stringValues[pair.Key] = merged;
         }
         // Raised once after every merge; RunnerSaveGame listens here to drop its level cache.
         if(Changed != null) Changed();
@@ -329,16 +329,16 @@ public class SaveGameStore
                         stringBuilder.Append('P');
                         continue;
                 }
-                short num2 = (short)ch;
-                if (num2 <= 0xff)
+                short code = (short)ch;
+                if (code <= 0xff)
                 {
                     stringBuilder.Append('x');
-                    stringBuilder.Append(num2.ToString("X02", CultureInfo.InvariantCulture));
+                    stringBuilder.Append(code.ToString("X02", CultureInfo.InvariantCulture));
                 }
                 else
                 {
                     stringBuilder.Append('u');
-                    stringBuilder.Append(num2.ToString("X04", CultureInfo.InvariantCulture));
+                    stringBuilder.Append(code.ToString("X04", CultureInfo.InvariantCulture));
                 }
             }
             else
