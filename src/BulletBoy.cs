@@ -231,21 +231,21 @@ public class BulletBoy : Cannoneer
 
         ragdoll = Instantiate(RagdollPrefab) as GameObject;
         ragdoll.name = "RagdollBB";
-        Component hat = this.FindChild("BB");
+        Component mesh = this.FindChild("BB");
         ragdoll.transform.parent = transform;
 
-        Renderer[] hats = ragdoll.GetComponentsInChildren<Renderer>();
+        Renderer[] renderers = ragdoll.GetComponentsInChildren<Renderer>();
 
-        foreach (Renderer rend in hats)
+        foreach (Renderer rend in renderers)
         {
             // Ragdoll parts using the "BB" material take the material of the same-named part of
             // the live mesh, so the ragdoll matches the current skin.
             if (rend.sharedMaterial.name == "BB")
             {
-                Component bhat = hat.FindChild(rend.name);
-                if (bhat && bhat.GetComponent<Renderer>())
+                Component meshPart = mesh.FindChild(rend.name);
+                if (meshPart && meshPart.GetComponent<Renderer>())
                 {
-                    rend.sharedMaterial = bhat.GetComponent<Renderer>().sharedMaterial;
+                    rend.sharedMaterial = meshPart.GetComponent<Renderer>().sharedMaterial;
                 }
             }
         }
@@ -348,11 +348,11 @@ public class BulletBoy : Cannoneer
 
     public override void EnableRagdoll()
     {
-        Component hat = this.FindChild("BB");
-        ragdoll.transform.localPosition = hat.transform.localPosition;
-        ragdoll.transform.localRotation = hat.transform.localRotation;
+        Component mesh = this.FindChild("BB");
+        ragdoll.transform.localPosition = mesh.transform.localPosition;
+        ragdoll.transform.localRotation = mesh.transform.localRotation;
 
-        hat.gameObject.SetActive(false);
+        mesh.gameObject.SetActive(false);
         ragdoll.SetActive(true);
         this.FindChild("Collider").gameObject.SetActive(false);
 
@@ -523,7 +523,7 @@ public class BulletBoy : Cannoneer
         FixedOrientation = null;
 
         // A launch within 10 degrees of straight up schedules a mid-air flip.
-        if (UnityEngine.Vector3.Angle(speed.normalized, UnityEngine.Vector3.up) < 10)
+        if (Vector3.Angle(speed.normalized, Vector3.up) < 10)
         {
             Flip();
         }
@@ -559,7 +559,7 @@ public class BulletBoy : Cannoneer
         MaxRotationSpeed = 20;
     }
 
-    System.Collections.IEnumerator flipCoroutine;
+    IEnumerator flipCoroutine;
     public void Flip()
     {
         if (flipCoroutine != null)

@@ -50,7 +50,7 @@ public class BulletBoyClone : Cannoneer
         }
     }
 
-    public override void Fire(UnityEngine.Vector3 position, UnityEngine.Vector3 speed, UnityEngine.Vector3 inertia, UnityEngine.Vector3 gravity, float noGravityTime)
+    public override void Fire(Vector3 position, Vector3 speed, Vector3 inertia, Vector3 gravity, float noGravityTime)
     {
         PlayAnimation("Fly");
         base.Fire(position, speed, inertia, gravity, noGravityTime);
