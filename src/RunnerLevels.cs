@@ -35,7 +35,7 @@ public class RunnerLevel
             InvertCameraX = yaml.get("invertCameraX").i() > 0;
         }
         int i = 0;
-        foreach (YamlObject sceneYaml in (IEnumerable<YamlObject>)yaml.get("scenes")) {
+        foreach (YamlObject sceneYaml in yaml.get("scenes")) {
             Scenes[i] = new RunnerScene(sceneYaml);
             ++i;
         }
@@ -122,7 +122,7 @@ public class RunnerLevels
             List<RunnerLevel> levels = new List<RunnerLevel>();
             Statues.Add(levels);
 
-            foreach (YamlObject level in (IEnumerable<YamlObject>)yaml) {
+            foreach (YamlObject level in yaml) {
                 levels.Add(new RunnerLevel(level));
             }
         }
