@@ -84,7 +84,7 @@ public class RunnerMenuCamera : SingletonMonoBehaviour<RunnerMenuCamera> {
     float ZScale {
         get {
             var planeZ = transform.position.z;
-            return (GetComponent<Camera>().ScreenToWorldPoint(new Vector3(0, 0, planeZ)).x - GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Screen.width, 0, planeZ)).x) * 1 / Screen.width;
+            return (GetComponent<Camera>().ScreenToWorldPoint(new Vector3(0, 0, planeZ)).x - GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Screen.width, 0, planeZ)).x) / Screen.width;
         }
     }
 
@@ -188,46 +188,46 @@ public class RunnerMenuCamera : SingletonMonoBehaviour<RunnerMenuCamera> {
             yield return TickerWait.ForUpdate(TickerPriority.First);
         }
     }
-    private IEnumerator AxisInertia(Func<Vector3, float> gett, Func<Vector3, float, Vector3> sett) {
-        var sign = Mathf.Sign(gett(vel));
+    private IEnumerator AxisInertia(Func<Vector3, float> getAxis, Func<Vector3, float, Vector3> setAxis) {
+        var sign = Mathf.Sign(getAxis(vel));
         // Glide runs only when starting inside the bounds or with speed above 0.01. Otherwise the
         // camera goes straight to the spring-back.
-        if (gett(transform.position) == gett(TargetPosition) || gett(vel) * sign > 0.01f) {
+        if (getAxis(transform.position) == getAxis(TargetPosition) || getAxis(vel) * sign > 0.01f) {
             var accel = -sign * Deacceleration;
 
-            while (gett(vel) * sign > 0.01f) {
-                if (gett(transform.position) != gett(TargetPosition)) {
+            while (getAxis(vel) * sign > 0.01f) {
+                if (getAxis(transform.position) != getAxis(TargetPosition)) {
                     // Outside the bounds, deceleration grows by 30% each tick, so overshoot stops
                     // quickly.
                     accel *= 1.3f;
                 }
-                if (gett(vel) * sign < 0) {
-                    vel = sett(vel, 0);
+                if (getAxis(vel) * sign < 0) {
+                    vel = setAxis(vel, 0);
                 }
-                transform.position = sett(transform.position, gett(transform.position) + gett(vel) * Time.fixedDeltaTime);
-                vel = sett(vel, gett(vel) + accel * Time.fixedDeltaTime);
+                transform.position = setAxis(transform.position, getAxis(transform.position) + getAxis(vel) * Time.fixedDeltaTime);
+                vel = setAxis(vel, getAxis(vel) + accel * Time.fixedDeltaTime);
                 yield return TickerWait.ForUpdate(TickerPriority.First);
             }
 
-            vel = sett(vel, 0);
+            vel = setAxis(vel, 0);
         }
 
         // If the glide ends out of bounds, the camera eases back to the clamped position over
         // BounceTime.
-        if (gett(transform.position) != gett(TargetPosition)) {
-            vel = sett(vel, 0);
+        if (getAxis(transform.position) != getAxis(TargetPosition)) {
+            vel = setAxis(vel, 0);
             var startTime = Time.time;
-            var startPos = gett(transform.position);
-            var endPos = gett(TargetPosition);
+            var startPos = getAxis(transform.position);
+            var endPos = getAxis(TargetPosition);
 
             while (Time.time - startTime < BounceTime) {
                 var diffTime = Mathf.Min(1, (Time.time - startTime) / BounceTime);
                 diffTime = Tween.CubicEaseInOut(diffTime, 0, 1, 1);
-                transform.position = sett(transform.position, Mathf.Lerp(startPos, endPos, diffTime));
+                transform.position = setAxis(transform.position, Mathf.Lerp(startPos, endPos, diffTime));
                 yield return TickerWait.ForUpdate(TickerPriority.First);
             }
 
-            transform.position = sett(transform.position, gett(TargetPosition));
+            transform.position = setAxis(transform.position, getAxis(TargetPosition));
         }
     }
 
@@ -254,7 +254,6 @@ public class RunnerMenuCamera : SingletonMonoBehaviour<RunnerMenuCamera> {
     }
 
     public void MoveBack() {
-        // startRotation is not declared in this class, so it must come from the base class.
         RunCoroutine(MoveBackCoroutine(lastPosition, startRotation, defaultFov));
     }
 
