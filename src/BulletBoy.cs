@@ -46,7 +46,7 @@ public class BulletBoy : Cannoneer
         // Only logs a duplicate; the first instance stays the one returned.
         if (instance != null && instance != this)
         {
-            UnityEngine.Debug.LogError("There are two instances of " + typeof(BulletBoy).FullName + "!");
+            Debug.LogError("There are two instances of " + typeof(BulletBoy).FullName + "!");
         }
     }
 
@@ -401,7 +401,7 @@ public class BulletBoy : Cannoneer
 
     public override void Die(string cause, float delay)
     {
-        UnityEngine.Debug.Log("Died by " + cause);
+        Debug.Log("Died by " + cause);
 
         if (OnDying != null)
         {
