@@ -27,7 +27,7 @@ public class RunnerScene
         EndlessMode = yaml.get("endlessMode").isInt() && yaml.get("endlessMode").i() > 0;
         Subscenes = new RunnerSubscene[yaml.get("subscenes").Count];
         int i = 0;
-        foreach (YamlObject subscene in (IEnumerable<YamlObject>)yaml.get("subscenes"))
+        foreach (YamlObject subscene in yaml.get("subscenes"))
         {
             Subscenes[i] = new RunnerSubscene
             {
@@ -44,7 +44,7 @@ public class RunnerScene
     private static string[] Tags(YamlObject yaml)
     {
         List<string> tags = new List<string>();
-        foreach (YamlObject tag in (IEnumerable<YamlObject>)yaml)
+        foreach (YamlObject tag in yaml)
         {
             tags.Add(tag.s());
         }
